@@ -135,7 +135,7 @@ namespace PeldaVik.U8.MA.MessageCenterPlugin
                             }
                             catch (Exception)
                             {
-                                return 80;
+                                return port;
                             }
                         }
                     }
