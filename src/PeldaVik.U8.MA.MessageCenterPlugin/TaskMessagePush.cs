@@ -22,10 +22,10 @@ namespace PeldaVik.U8.MA.MessageCenterPlugin
         public static string PushEx(string taskId, string voucherType, string message, string loginToken, string account, string userId)
         {
             System.Diagnostics.Debugger.Log(0, "MAPUSH", "####################PushEx");
-             UFSoft.U8.Framework.LoginContext.UserData p = (new clsLogin()).GetLoginInfo(loginToken);
-             userId = GetDataFromDb<string>(p.ConnString, "select cuser_id from UserHrPersonContro where cPsn_num = ?", userId);
+             UFSoft.U8.Framework.LoginContext.UserData loginInfo = (new clsLogin()).GetLoginInfo(loginToken);
+             userId = GetDataFromDb<string>(loginInfo.ConnString, "select cuser_id from UserHrPersonContro where cPsn_num = ?", userId);
           
-               string appid = GetDataFromDb<string>(p.ConnString,
+               string appid = GetDataFromDb<string>(loginInfo.ConnString,
                     "select ProcessAppID  from VouchAPPMappingTable where cBizObjectID = ?", voucherType);
 
             XElement x = new XElement("message");
@@ -37,7 +37,7 @@ namespace PeldaVik.U8.MA.MessageCenterPlugin
             x.Add(new XElement("app", appid ?? string.Empty));
             x.Add(new XElement("parameter", taskId));
             x.Add(new XElement("statusflag", voucherType));
-            string url = string.Format("http://{0}:{1}/U8Auditwebsite/MAPush.ashx", p.AppServer, GetIISPort(p.AppServer, "U8Auditwebsite"));
+            string url = string.Format("http://{0}:{1}/U8Auditwebsite/MAPush.ashx", loginInfo.AppServer, GetIISPort(loginInfo.AppServer, "U8Auditwebsite"));
             System.Diagnostics.Debugger.Log(0, "MAPUSH", "####################PushEx URL:"+url);
             return MessagePush.Push(x.ToString(), url);
         }
