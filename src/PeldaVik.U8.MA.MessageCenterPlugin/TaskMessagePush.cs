@@ -115,17 +115,17 @@ namespace PeldaVik.U8.MA.MessageCenterPlugin
                         {
                             if (!root.Name.Equals(appName, StringComparison.OrdinalIgnoreCase))
                                 continue;
-                            var b = site.Properties["ServerBindings"].Value;
+                            var bindings = site.Properties["ServerBindings"].Value;
                             var bindingString = string.Empty;
-                            if (b is Array)
+                            if (bindings is Array)
                             {
-                                var ss = (object[])b;
+                                var ss = (object[])bindings;
                                 //绑定信息
                                 bindingString = ss[0].ToString();
                             }
                             else
                             {
-                                bindingString = b.ToString()   ; 
+                                bindingString = bindings.ToString()   ; 
                             }
                             try
                             {
